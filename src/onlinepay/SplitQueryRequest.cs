@@ -1,0 +1,92 @@
+using System;
+using System.Collections.Generic;
+using Newtonsoft.Json;
+using Newtonsoft.Json.Linq;
+using System.Web;
+using System.Text;
+using com.caltazo;
+using com.caltazo.entity;
+using com.caltazo.exception;
+using com.caltazo.response;
+
+namespace onlinepay
+{
+    /// <summary>
+    /// Sends a signed, encrypted split query for the form's IDs, including subSplitRequestId, and
+    /// shows the reply only once its signature verifies.
+    /// </summary>
+    public class SplitQueryRequest : BaseRequest
+    {
+        public override void OnProcessRequest(HttpContext context)
+        {
+            string url = "https://api.gateway.example/split/query";
+            string privatepfxpath = HttpContext.Current.Server.MapPath("../cfca/client.pfx");
+            string pfxpassword = "YOUR_PFX_PASSWORD";
+            string publiccerpath = HttpContext.Current.Server.MapPath("../cfca/server.cer");
+            // Generated per call, so each request is encrypted under its own key.
+            String aeskey = Aes.GenerateRandomNumber(16);
+            com.caltazo.entity.SplitQueryEntity q = new SplitQueryEntity();
+            q.MerchantId = context.Request.Form["merchantId"];
+            q.RequestId = context.Request.Form["requestId"];
+            q.PartnerId = context.Request.Form["partnerId"];
+            q.SubSplitRequestId = context.Request.Form["subSplitRequestId"];
+
+            JObject objParam = JObject.Parse(q.Json);
+            // Values are joined with no separator, so "M1", "R1", "S1" give "M1R1S1". The gateway
+            // must rebuild them in this order.
+            string signstr = string.Join("", GetValue.Getvalue1(objParam));
+            String str8 = SHA1.EncryptToSHA1(signstr.ToString());
+            String hmac = Rsa.privateSign(privatepfxpath, str8, pfxpassword);
+            // Assigned after the signing string is taken and before Json is read again to be
+            // encrypted.
+            q.Hmac = hmac;
+            StringBuilder aftersign = new StringBuilder();
+            aftersign.Append(signstr);
+            aftersign.Append(hmac);
+            aftersign.Append("#");
+            String encryptKey = Rsa.CFCAencryption(publiccerpath, aeskey);
+            string merchantId = context.Request.Form["merchantId"];
+            string requestId = context.Request.Form["requestId"];
+            string partnerId = context.Request.Form["partnerId"];
+            string request = Aes.Encrypt(q.Json.ToString(), aeskey);
+
+            HttpClient httpClient = new HttpClient(url, merchantId, encryptKey, requestId, partnerId);
+            string response = httpClient.Post(request.ToString(), privatepfxpath, pfxpassword);
+
+            JObject tempobjparam = JObject.Parse(response);
+            // Removing hmac keeps the signature out of the verified string. Remove returns false
+            // when it is absent.
+            tempobjparam.Remove("hmac");
+            JObject objresp = JObject.Parse(tempobjparam.ToString());
+
+            string signstr2 = string.Join("", GetValue.Getvalue1(objresp));
+            String str9 = SHA1.EncryptToSHA1(signstr2.ToString());
+            PayResponse payResponse = new PayResponse(response);
+            bool verifyResult = Rsa.VerifySign(str9, publiccerpath, payResponse.Hmac);
+
+            // Verified before Status is used, so unverified replies never reach the page.
+            if (!verifyResult)
+            {
+                throw new HmacVerifyException(response);
+            }
+            if (payResponse.Status == "SUCCESS")
+            {
+                context.Response.Clear();
+                context.Response.Write("处理成功！<br/>");
+                context.Response.Write(HttpUtility.HtmlEncode(response));
+            }
+            else if (payResponse.Status == "FAILED")
+            {
+                context.Response.Clear();
+                context.Response.Write("处理失败！<br/>");
+                context.Response.Write(HttpUtility.HtmlEncode(response));
+            }
+            else
+            {
+                // Any other or missing status throws. Comparison is case-sensitive.
+                throw new ResponseException(response);
+            }
+        }
+
+    }
+}
