@@ -19,7 +19,7 @@ namespace onlinepay
     {
         public override void OnProcessRequest(HttpContext context)
         {
-            string url = "https://api.gateway.example/split/order";
+            string url = System.Web.Configuration.WebConfigurationManager.AppSettings["gatewayUrl"] + "/split/order";
             string privatepfxpath = HttpContext.Current.Server.MapPath("../cfca/client.pfx");
             string pfxpassword = "YOUR_PFX_PASSWORD";
             string publiccerpath = HttpContext.Current.Server.MapPath("../cfca/server.cer");
