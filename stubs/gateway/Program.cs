@@ -52,33 +52,32 @@ namespace gateway
                 return;
             }
             string body = new StreamReader(context.Request.InputStream, Encoding.UTF8).ReadToEnd();
-            JObject request;
+            // The reply is the request's fields without hmac, plus status.
+            JObject reply;
             try
             {
                 byte[] aesKey = GatewayKey.Decrypt(Convert.FromBase64String(context.Request.Headers["encryptKey"]), RSAEncryptionPadding.Pkcs1);
-                request = JObject.Parse(Crypt(aesKey, Convert.FromBase64String(body), false));
+                reply = JObject.Parse(Crypt(aesKey, Convert.FromBase64String(body), false));
             }
             catch (Exception ex)
             {
-                // No encryptKey header: the merchant has nothing to decrypt this with.
+                // Answered without an encryptKey header, as there is nothing to encrypt a reply for.
                 Write(context, new JObject { ["error"] = "cannot decrypt the request: " + ex.Message });
                 return;
             }
 
-            // The reply is the request's fields without hmac, plus status.
-            JObject reply = request;
             string hmac = (string)reply["hmac"];
             reply.Remove("hmac");
             bool signed = hmac != null && MerchantKey.VerifyData(Encoding.UTF8.GetBytes(Digest(reply)), Convert.FromBase64String(hmac), HashAlgorithmName.SHA1, RSASignaturePadding.Pkcs1);
-            if (!signed || string.IsNullOrEmpty((string)request["requestId"]))
+            if (!signed || string.IsNullOrEmpty((string)reply["requestId"]))
             {
                 reply["status"] = "FAILED";
                 reply["cause"] = signed ? "requestId is empty" : "the request's signature does not verify";
             }
-            else if (path == "/onlinePay/order" && string.IsNullOrEmpty((string)request["authCode"]))
+            else if (path == "/onlinePay/order" && string.IsNullOrEmpty((string)reply["authCode"]))
             {
                 reply["status"] = "REDIRECT";
-                reply["redirectUrl"] = "http://127.0.0.1:8090/cashier?requestId=" + Uri.EscapeDataString((string)request["requestId"]);
+                reply["redirectUrl"] = "http://127.0.0.1:8090/cashier?requestId=" + Uri.EscapeDataString((string)reply["requestId"]);
             }
             else
             {
