@@ -13,10 +13,10 @@ namespace com.caltazo
     {
         private readonly HttpWebRequest _request;
 
-        public HttpClient(string url, string cntentType)
+        public HttpClient(string url, string contentType)
         {
             _request = (HttpWebRequest)WebRequest.Create(url);
-            _request.ContentType = cntentType;
+            _request.ContentType = contentType;
             _request.Method = "POST";
             // 300000 ms is five minutes.
             _request.Timeout = 300000;
@@ -51,18 +51,16 @@ namespace com.caltazo
             {
                 StreamReader myStreamReader = new StreamReader(response.GetResponseStream(), Encoding.GetEncoding("UTF-8"));
                 sb.Append(myStreamReader.ReadToEnd());
-                string encryptkey = response.Headers["encryptKey"];
-				 // A reply without an encryptKey header has no key to decrypt with, so the raw
-				 // body goes into the exception.
-				 if (string.IsNullOrEmpty(encryptkey))
-				{
-					throw new ResponseException(sb.ToString());
-				}
                 string encryptKey = response.Headers["encryptKey"];
+                // A reply without an encryptKey header has no key to decrypt with, so the raw
+                // body goes into the exception.
+                if (string.IsNullOrEmpty(encryptKey))
+                {
+                    throw new ResponseException(sb.ToString());
+                }
                 string aeskey = Rsa.CFCADencryption(privatepfxpath, encryptKey, pfxPassword);
                 PayResponse1 payResponse = new PayResponse1(sb.ToString());
-                string s = payResponse.Data;
-                result = Aes.Decrypt(s, aeskey);
+                result = Aes.Decrypt(payResponse.Data, aeskey);
             }
             catch (Exception ex)
             {
