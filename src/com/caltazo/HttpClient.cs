@@ -59,8 +59,8 @@ namespace com.caltazo
                     throw new ResponseException(sb.ToString());
                 }
                 string aeskey = Rsa.CFCADencryption(privatepfxpath, encryptKey, pfxPassword);
-                PayResponse1 payResponse = new PayResponse1(sb.ToString());
-                result = Aes.Decrypt(payResponse.Data, aeskey);
+                EncryptedResponse encryptedResponse = new EncryptedResponse(sb.ToString());
+                result = Aes.Decrypt(encryptedResponse.Data, aeskey);
             }
             catch (Exception ex)
             {

@@ -5,9 +5,9 @@ namespace com.caltazo.response
     /// <summary>
     /// The body of the gateway's reply: Data is the encrypted reply that its field data carries.
     /// </summary>
-    public class PayResponse1
+    public class EncryptedResponse
     {
-        public PayResponse1(string body)
+        public EncryptedResponse(string body)
         {
             Data = (string)JObject.Parse(body)["data"];
         }
