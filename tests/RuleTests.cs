@@ -50,7 +50,7 @@ namespace tests
         public void SignedStringIsTheSha1OfTheValuesInOrder()
         {
             JObject obj = JObject.Parse("{\"a\":\"1\",\"b\":{\"c\":\"2\",\"d\":[\"3\",{\"e\":\"4\"}]},\"f\":null,\"g\":\"5\"}");
-            Assert.Equal("12345", string.Join("", GetValue.Getvalue1(obj)));
+            Assert.Equal("12345", string.Join("", GetValue.GetValues(obj)));
             Assert.Equal("a9993e364706816aba3e25717850c26c9cd0d89d", SHA1.EncryptToSHA1("abc"));
         }
 

@@ -68,7 +68,7 @@ namespace onlinepay
             // Values are joined with no separator: "M1", "R1", "100" give "M1R1100". Boundaries
             // between fields are lost, and the gateway must rebuild the same values in the same
             // order.
-            string signstr = string.Join("", GetValue.Getvalue1(objParam));
+            string signstr = string.Join("", GetValue.GetValues(objParam));
             String str8 = SHA1.EncryptToSHA1(signstr.ToString());
             String hmac = Rsa.privateSign(privatepfxpath, str8, pfxpassword);
             // Set after the signing string is taken, so the signature does not cover itself. It is
@@ -95,7 +95,7 @@ namespace onlinepay
             tempobjparam.Remove("hmac");
             JObject objresp = JObject.Parse(tempobjparam.ToString());
 
-            string signstr2 = string.Join("", GetValue.Getvalue1(objresp));
+            string signstr2 = string.Join("", GetValue.GetValues(objresp));
             String str9 = SHA1.EncryptToSHA1(signstr2.ToString());
             PayResponse payResponse = new PayResponse(response);
             bool verifyResult = Rsa.VerifySign(str9, publiccerpath, payResponse.Hmac);

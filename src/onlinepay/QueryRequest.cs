@@ -33,7 +33,7 @@ namespace onlinepay
             JObject objParam = JObject.Parse(q.Json);
             // Values are concatenated with no separator: "M1", "R1", "P1" become "M1R1P1". The
             // gateway must use the same values in the same order.
-            string signstr = string.Join("", GetValue.Getvalue1(objParam));
+            string signstr = string.Join("", GetValue.GetValues(objParam));
             String str8 = SHA1.EncryptToSHA1(signstr.ToString());
             String hmac = Rsa.privateSign(privatepfxpath, str8, pfxpassword);
             // Assigned only after the signing string is built, and before Json is read again to be
@@ -58,7 +58,7 @@ namespace onlinepay
             tempobjparam.Remove("hmac");
             JObject objresp = JObject.Parse(tempobjparam.ToString());
 
-            string signstr2 = string.Join("", GetValue.Getvalue1(objresp));
+            string signstr2 = string.Join("", GetValue.GetValues(objresp));
             String str9 = SHA1.EncryptToSHA1(signstr2.ToString());
             PayResponse payResponse = new PayResponse(response);
             bool verifyResult = Rsa.VerifySign(str9, publiccerpath, payResponse.Hmac);

@@ -34,7 +34,7 @@ namespace onlinepay
             JObject objParam = JObject.Parse(q.Json);
             // Values are joined with no separator, so "M1", "R1", "S1" give "M1R1S1". The gateway
             // must rebuild them in this order.
-            string signstr = string.Join("", GetValue.Getvalue1(objParam));
+            string signstr = string.Join("", GetValue.GetValues(objParam));
             String str8 = SHA1.EncryptToSHA1(signstr.ToString());
             String hmac = Rsa.privateSign(privatepfxpath, str8, pfxpassword);
             // Assigned after the signing string is taken and before Json is read again to be
@@ -59,7 +59,7 @@ namespace onlinepay
             tempobjparam.Remove("hmac");
             JObject objresp = JObject.Parse(tempobjparam.ToString());
 
-            string signstr2 = string.Join("", GetValue.Getvalue1(objresp));
+            string signstr2 = string.Join("", GetValue.GetValues(objresp));
             String str9 = SHA1.EncryptToSHA1(signstr2.ToString());
             PayResponse payResponse = new PayResponse(response);
             bool verifyResult = Rsa.VerifySign(str9, publiccerpath, payResponse.Hmac);
