@@ -69,8 +69,8 @@ namespace onlinepay
             // between fields are lost, and the gateway must rebuild the same values in the same
             // order.
             string signstr = string.Join("", GetValue.GetValues(objParam));
-            String str8 = SHA1.EncryptToSHA1(signstr.ToString());
-            String hmac = Rsa.privateSign(privatepfxpath, str8, pfxpassword);
+            String signdigest = SHA1.EncryptToSHA1(signstr);
+            String hmac = Rsa.privateSign(privatepfxpath, signdigest, pfxpassword);
             // Set after the signing string is taken, so the signature does not cover itself. It is
             // set before Json is read again for encryption.
             od.Hmac = hmac;
@@ -95,10 +95,10 @@ namespace onlinepay
             tempobjparam.Remove("hmac");
             JObject objresp = JObject.Parse(tempobjparam.ToString());
 
-            string signstr2 = string.Join("", GetValue.GetValues(objresp));
-            String str9 = SHA1.EncryptToSHA1(signstr2.ToString());
+            string respsignstr = string.Join("", GetValue.GetValues(objresp));
+            String respdigest = SHA1.EncryptToSHA1(respsignstr);
             PayResponse payResponse = new PayResponse(response);
-            bool verifyResult = Rsa.VerifySign(str9, publiccerpath, payResponse.Hmac);
+            bool verifyResult = Rsa.VerifySign(respdigest, publiccerpath, payResponse.Hmac);
 
             // Checked before Status or RedirectUrl are read, so the payer is only sent to a URL
             // from a verified reply.

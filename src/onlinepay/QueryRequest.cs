@@ -34,8 +34,8 @@ namespace onlinepay
             // Values are concatenated with no separator: "M1", "R1", "P1" become "M1R1P1". The
             // gateway must use the same values in the same order.
             string signstr = string.Join("", GetValue.GetValues(objParam));
-            String str8 = SHA1.EncryptToSHA1(signstr.ToString());
-            String hmac = Rsa.privateSign(privatepfxpath, str8, pfxpassword);
+            String signdigest = SHA1.EncryptToSHA1(signstr);
+            String hmac = Rsa.privateSign(privatepfxpath, signdigest, pfxpassword);
             // Assigned only after the signing string is built, and before Json is read again to be
             // encrypted.
             q.Hmac = hmac;
@@ -58,10 +58,10 @@ namespace onlinepay
             tempobjparam.Remove("hmac");
             JObject objresp = JObject.Parse(tempobjparam.ToString());
 
-            string signstr2 = string.Join("", GetValue.GetValues(objresp));
-            String str9 = SHA1.EncryptToSHA1(signstr2.ToString());
+            string respsignstr = string.Join("", GetValue.GetValues(objresp));
+            String respdigest = SHA1.EncryptToSHA1(respsignstr);
             PayResponse payResponse = new PayResponse(response);
-            bool verifyResult = Rsa.VerifySign(str9, publiccerpath, payResponse.Hmac);
+            bool verifyResult = Rsa.VerifySign(respdigest, publiccerpath, payResponse.Hmac);
 
             // Verified before Status is used, so unverified replies never reach the page.
             if (!verifyResult)

@@ -34,8 +34,8 @@ namespace onlinepay
             // Values are joined with no separator, so "M1", "R1", "P1" give "M1R1P1". The gateway
             // must rebuild them in this order.
             string signstr = string.Join("", GetValue.GetValues(objParam));
-            String str8 = SHA1.EncryptToSHA1(signstr.ToString());
-            String hmac = Rsa.privateSign(privatepfxpath, str8, pfxpassword);
+            String signdigest = SHA1.EncryptToSHA1(signstr);
+            String hmac = Rsa.privateSign(privatepfxpath, signdigest, pfxpassword);
             // Set after the signing string is taken and before Json is read again for encryption.
             q.Hmac = hmac;
             StringBuilder aftersign = new StringBuilder();
@@ -57,10 +57,10 @@ namespace onlinepay
             tempobjparam.Remove("hmac");
             JObject objresp = JObject.Parse(tempobjparam.ToString());
 
-            string signstr2 = string.Join("", GetValue.GetValues(objresp));
-            String str9 = SHA1.EncryptToSHA1(signstr2.ToString());
+            string respsignstr = string.Join("", GetValue.GetValues(objresp));
+            String respdigest = SHA1.EncryptToSHA1(respsignstr);
             PayResponse payResponse = new PayResponse(response);
-            bool verifyResult = Rsa.VerifySign(str9, publiccerpath, payResponse.Hmac);
+            bool verifyResult = Rsa.VerifySign(respdigest, publiccerpath, payResponse.Hmac);
 
             // Verified before Status is read, so an unverified reply never reaches the page.
             if (!verifyResult)

@@ -42,8 +42,8 @@ namespace onlinepay
             // Values are joined with no separator: "M1", "R1", "O1" give "M1R1O1". The gateway
             // must rebuild the same values in the same order.
             string signstr = string.Join("", GetValue.GetValues(objParam));
-            String str8 = SHA1.EncryptToSHA1(signstr.ToString());
-            String hmac = Rsa.privateSign(privatepfxpath, str8, pfxpassword);
+            String signdigest = SHA1.EncryptToSHA1(signstr);
+            String hmac = Rsa.privateSign(privatepfxpath, signdigest, pfxpassword);
             // Set after the signing string is built, and before Json is read again for encryption.
             q.Hmac = hmac;
             StringBuilder aftersign = new StringBuilder();
@@ -65,10 +65,10 @@ namespace onlinepay
             tempobjparam.Remove("hmac");
             JObject objresp = JObject.Parse(tempobjparam.ToString());
 
-            string signstr2 = string.Join("", GetValue.GetValues(objresp));
-            String str9 = SHA1.EncryptToSHA1(signstr2.ToString());
+            string respsignstr = string.Join("", GetValue.GetValues(objresp));
+            String respdigest = SHA1.EncryptToSHA1(respsignstr);
             PayResponse payResponse = new PayResponse(response);
-            bool verifyResult = Rsa.VerifySign(str9, publiccerpath, payResponse.Hmac);
+            bool verifyResult = Rsa.VerifySign(respdigest, publiccerpath, payResponse.Hmac);
 
             // Checked before Status is read, so an unverified reply never reaches the page.
             if (!verifyResult)

@@ -35,8 +35,8 @@ namespace onlinepay
             // Values are joined with no separator, so "M1", "R1", "S1" give "M1R1S1". The gateway
             // must rebuild them in this order.
             string signstr = string.Join("", GetValue.GetValues(objParam));
-            String str8 = SHA1.EncryptToSHA1(signstr.ToString());
-            String hmac = Rsa.privateSign(privatepfxpath, str8, pfxpassword);
+            String signdigest = SHA1.EncryptToSHA1(signstr);
+            String hmac = Rsa.privateSign(privatepfxpath, signdigest, pfxpassword);
             // Assigned after the signing string is taken and before Json is read again to be
             // encrypted.
             q.Hmac = hmac;
@@ -59,10 +59,10 @@ namespace onlinepay
             tempobjparam.Remove("hmac");
             JObject objresp = JObject.Parse(tempobjparam.ToString());
 
-            string signstr2 = string.Join("", GetValue.GetValues(objresp));
-            String str9 = SHA1.EncryptToSHA1(signstr2.ToString());
+            string respsignstr = string.Join("", GetValue.GetValues(objresp));
+            String respdigest = SHA1.EncryptToSHA1(respsignstr);
             PayResponse payResponse = new PayResponse(response);
-            bool verifyResult = Rsa.VerifySign(str9, publiccerpath, payResponse.Hmac);
+            bool verifyResult = Rsa.VerifySign(respdigest, publiccerpath, payResponse.Hmac);
 
             // Verified before Status is used, so unverified replies never reach the page.
             if (!verifyResult)
