@@ -55,9 +55,8 @@ namespace onlinepay
             // Removing hmac keeps the signature out of the string it is checked against. A reply
             // without hmac makes Remove return false.
             tempobjparam.Remove("hmac");
-            JObject objresp = JObject.Parse(tempobjparam.ToString());
 
-            string respsignstr = string.Join("", GetValue.GetValues(objresp));
+            string respsignstr = string.Join("", GetValue.GetValues(tempobjparam));
             String respdigest = SHA1.EncryptToSHA1(respsignstr);
             PayResponse payResponse = new PayResponse(response);
             bool verifyResult = Rsa.VerifySign(respdigest, publiccerpath, payResponse.Hmac);

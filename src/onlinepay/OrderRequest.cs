@@ -93,9 +93,8 @@ namespace onlinepay
             // hmac is removed so the verified string excludes the signature. A reply without hmac
             // makes Remove return false.
             tempobjparam.Remove("hmac");
-            JObject objresp = JObject.Parse(tempobjparam.ToString());
 
-            string respsignstr = string.Join("", GetValue.GetValues(objresp));
+            string respsignstr = string.Join("", GetValue.GetValues(tempobjparam));
             String respdigest = SHA1.EncryptToSHA1(respsignstr);
             PayResponse payResponse = new PayResponse(response);
             bool verifyResult = Rsa.VerifySign(respdigest, publiccerpath, payResponse.Hmac);

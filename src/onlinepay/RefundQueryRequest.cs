@@ -55,9 +55,8 @@ namespace onlinepay
             // Dropping hmac keeps the signature out of the string being verified. Remove returns
             // false if it is absent.
             tempobjparam.Remove("hmac");
-            JObject objresp = JObject.Parse(tempobjparam.ToString());
 
-            string respsignstr = string.Join("", GetValue.GetValues(objresp));
+            string respsignstr = string.Join("", GetValue.GetValues(tempobjparam));
             String respdigest = SHA1.EncryptToSHA1(respsignstr);
             PayResponse payResponse = new PayResponse(response);
             bool verifyResult = Rsa.VerifySign(respdigest, publiccerpath, payResponse.Hmac);

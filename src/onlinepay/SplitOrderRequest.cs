@@ -63,9 +63,8 @@ namespace onlinepay
             // hmac is dropped so the verified string excludes the signature. Remove returns false
             // if it is absent.
             tempobjparam.Remove("hmac");
-            JObject objresp = JObject.Parse(tempobjparam.ToString());
 
-            string respsignstr = string.Join("", GetValue.GetValues(objresp));
+            string respsignstr = string.Join("", GetValue.GetValues(tempobjparam));
             String respdigest = SHA1.EncryptToSHA1(respsignstr);
             PayResponse payResponse = new PayResponse(response);
             bool verifyResult = Rsa.VerifySign(respdigest, publiccerpath, payResponse.Hmac);

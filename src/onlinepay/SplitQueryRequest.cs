@@ -57,9 +57,8 @@ namespace onlinepay
             // Removing hmac keeps the signature out of the verified string. Remove returns false
             // when it is absent.
             tempobjparam.Remove("hmac");
-            JObject objresp = JObject.Parse(tempobjparam.ToString());
 
-            string respsignstr = string.Join("", GetValue.GetValues(objresp));
+            string respsignstr = string.Join("", GetValue.GetValues(tempobjparam));
             String respdigest = SHA1.EncryptToSHA1(respsignstr);
             PayResponse payResponse = new PayResponse(response);
             bool verifyResult = Rsa.VerifySign(respdigest, publiccerpath, payResponse.Hmac);
